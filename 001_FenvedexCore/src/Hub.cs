@@ -7,6 +7,17 @@ public sealed record HubUebersicht(
     HubKonto Konto, IReadOnlyList<HubInstanz> Instanzen,
     IReadOnlyList<HubInstanz> Weitere, int WeitereGesamt);
 
+public sealed record HubKonto(string Name, string Email, bool Betreiber);
+
+public sealed record HubSitzung(string Token, HubKonto Konto);
+
+// Naechster ist der nächste datierte Eintrag der Instanz, sonst null.
+public sealed record HubInstanz(
+    Guid Id, string Name, string Kurzname, string Produkt, string ProduktName,
+    string Rolle, string Inhaber, bool Gesperrt, int Anzahl, HubEintrag Naechster);
+
+public sealed record HubEintrag(string Name, DateTime Beginn, DateTime? Ende);
+
 public sealed record HubSprung(string Adresse);
 
 public sealed record Ergebnis<T>(T Wert, string Fehler = null, string Meldung = null)

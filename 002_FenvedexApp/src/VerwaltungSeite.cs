@@ -201,9 +201,11 @@ public sealed class VerwaltungSeite : ContentPage
     {
         try
         {
+#if WINDOWS
             #pragma warning disable CA1416 // Windows-Cookies nur unter Windows
             (_web.Handler?.PlatformView as Microsoft.UI.Xaml.Controls.WebView2)?.CoreWebView2?.CookieManager.DeleteAllCookies();
             #pragma warning restore CA1416
+#endif
         }
         catch { }
     }

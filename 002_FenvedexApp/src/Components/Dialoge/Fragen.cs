@@ -1,5 +1,6 @@
 using System.Threading.Tasks;
 using MudBlazor;
+using Color = MudBlazor.Color;
 
 namespace Fenvedex.App.Components.Dialoge;
 

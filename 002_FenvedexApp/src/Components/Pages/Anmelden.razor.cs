@@ -11,7 +11,7 @@ namespace Fenvedex.App.Components.Pages;
 [Route("/anmelden")]
 public class Anmelden : ComponentBase
 {
-    private string _server = "https://portal.example";
+    private string _server = Fenvedex.Core.Kontospeicher.StandardServer;
     private string _email = "";
     private string _passwort = "";
     private bool _busy;
@@ -34,7 +34,7 @@ public class Anmelden : ComponentBase
         (_server, _email) = Konten.Vorschlag();
         // The server field opens by default only when the remembered address differs from the
         // default, so a non-default server is never hidden.
-        _erweitert = _server != "https://portal.example";
+        _erweitert = _server != Fenvedex.Core.Kontospeicher.StandardServer;
     }
 
     private async Task TasteAsync(KeyboardEventArgs e)

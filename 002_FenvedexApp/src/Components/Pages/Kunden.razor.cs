@@ -17,7 +17,7 @@ public partial class Kunden : BetreiberSeite, IDisposable
     {
         (Betrieb.Sortierung.Umsatz, Text.L("Umsatz", "Revenue")),
         (Betrieb.Sortierung.Mrr, "MRR"),
-        (Betrieb.Sortierung.Seit, Text.L("Neueste", "Newest")),
+        (Betrieb.Sortierung.Neu, Text.L("Neueste", "Newest")),
         (Betrieb.Sortierung.Name, Text.L("Name", "Name")),
     };
 

@@ -1,0 +1,93 @@
+using System.Net;
+using Bunit;
+using Fenvedex.App.Components.Pages;
+using Microsoft.AspNetCore.Components;
+
+namespace Fenvedex.Tests;
+
+public class BetreiberSeitenTests : SeitenTest
+{
+    [Fact]
+    public async Task Finanzen_zeigt_die_Zahlen_des_Hubs()
+    {
+        await AnmeldenAsync();
+        var zahlung = new HubZahlung("k7", "Berg GmbH", "Gym141 Jahresabo", 99000, new DateTime(2026, 7, 1, 10, 0, 0, DateTimeKind.Utc), "R-7");
+        var f = new HubFinanzen(123456, 12 * 123456, 4100, 50000, 40000, 900000, 700000, 2000000, 30000, 30, 2, 28, 31, 3, 8, 1, 1, 12, 0,
+            new[] { new HubMonat("Jul", 50000, 2) }, new[] { new HubProduktZahlen("gym141", 50000, 900000, 2000000, 123456, 31, 3, 12) },
+            Array.Empty<HubVerlaengerung>(), new[] { zahlung });
+        Hub.Antwort = (r => Hub.Json(f));
+
+        var seite = Render<Finanzen>();
+
+        seite.WaitForAssertion(() => Assert.Contains("1.234,56 €", seite.Find(".h141-kpis").TextContent));
+        Assert.Contains("+25 %", seite.Markup);
+        Assert.Contains("1 / 8 (12 %)", seite.Markup);
+        Assert.Contains("1 Abo(s) in den letzten 30 Tagen ausgelaufen", seite.Markup);
+        Assert.Equal("/kunden/k7", seite.Find(".h141-zeile a").GetAttribute("href"));
+        Assert.Equal(("/_hub/v1/betrieb/finanzen", "t1"), (Hub.Anfragen[0].Weg, Hub.Anfragen[0].Token));
+    }
+
+    [Fact]
+    public async Task Kunden_suchen_und_sortieren()
+    {
+        await AnmeldenAsync();
+        var liste = new List<HubKunde>
+        {
+            Kunde("k1", "Zora Zug", 5000, 0, new DateTime(2026, 1, 1), "Linz"),
+            Kunde("k2", "Anton Au", 90000, 2000, new DateTime(2025, 1, 1), "Graz"),
+            Kunde("k3", "Mia Moor", 20000, 900, new DateTime(2026, 6, 1), "Graz"),
+        };
+        Hub.Antwort = (r => Hub.Json(liste));
+        var seite = Render<Kunden>();
+        string[] Namen() => seite.FindAll("a.h141-kunde .h141-zeile__text > b").Select(b => b.TextContent).ToArray();
+
+        seite.WaitForAssertion(() => Assert.Equal(new[] { "Anton Au", "Mia Moor", "Zora Zug" }, Namen()));
+        seite.FindAll(".mud-chip").Single(c => c.TextContent.Contains("Neueste")).Click();
+        Assert.Equal(new[] { "Mia Moor", "Zora Zug", "Anton Au" }, Namen());
+
+        seite.Find(".h141-suche input").Input("graz");
+        seite.WaitForAssertion(() => Assert.Equal(new[] { "Mia Moor", "Anton Au" }, Namen()));
+        seite.Find(".h141-suche input").Input("wien");
+        seite.WaitForAssertion(() => Assert.Contains("Keine Kunden gefunden.", seite.Markup));
+    }
+
+    [Fact]
+    public async Task Kunde_den_es_nicht_gibt()
+    {
+        await AnmeldenAsync();
+        Hub.Antwort = (r => Hub.Fehler(HttpStatusCode.NotFound, "not_found"));
+
+        var seite = Render<Kunde>(p => p.Add(s => s.Id, "k 9"));
+
+        seite.WaitForAssertion(() => Assert.Contains("Diesen Kunden gibt es nicht (mehr).", seite.Markup));
+        Assert.Equal("/_hub/v1/betrieb/kunden/k%209", Hub.Anfragen[0].Weg);
+    }
+
+    [Fact]
+    public async Task Ohne_Konto_zur_Anmeldung_ohne_Betreiberrecht_nicht_gefunden()
+    {
+        var nav = Services.GetRequiredService<NavigationManager>();
+        Render<Finanzen>();
+        Assert.EndsWith("/anmelden", nav.Uri);
+
+        await AnmeldenAsync(betreiber: false);
+        var nichtGefunden = false;
+        nav.OnNotFound += (_, _) => nichtGefunden = true;
+        Render<Finanzen>();
+        Assert.True(nichtGefunden);
+        Assert.Empty(Hub.Anfragen);
+    }
+
+    [Fact]
+    public async Task Abgelaufene_Anmeldung_vergisst_das_Konto_andere_Fehler_stehen_auf_der_Seite()
+    {
+        await AnmeldenAsync();
+        Hub.Antwort = (r => Hub.Fehler(HttpStatusCode.TooManyRequests, "throttled"));
+        var seite = Render<Kunden>();
+        seite.WaitForAssertion(() => Assert.Contains("Zu viele Anfragen", seite.Markup));
+
+        Hub.Antwort = (r => Hub.Fehler(HttpStatusCode.Unauthorized, "unauthorized"));
+        Render<Kunden>().WaitForAssertion(() => Assert.EndsWith("/anmelden", Services.GetRequiredService<NavigationManager>().Uri));
+        Assert.Null(await Konten.LadenAsync());
+    }
+}
