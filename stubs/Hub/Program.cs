@@ -50,7 +50,7 @@ api.MapPost("/anmelden", (AnmeldenAnfrage a, HttpContext c) =>
     var k = daten.Konten.FirstOrDefault(k => string.Equals(k.Email, a.Email?.Trim(), StringComparison.OrdinalIgnoreCase));
     if (k is null)
         return Fehler(401, "unauthorized", L(c, "E-Mail oder Passwort stimmt nicht.", "Email or password is wrong."));
-    if (k.Passwort != a.Passwort)
+    if (k.Passwort is null || k.Passwort != a.Passwort)
         return fehlversuche.AddOrUpdate(k.Id, 1, (_, n) => n + 1) >= 5
             ? Fehler(429, "throttled", L(c, "Zu viele Versuche.", "Too many attempts."))
             : Fehler(401, "unauthorized", L(c, "E-Mail oder Passwort stimmt nicht.", "Email or password is wrong."));

@@ -91,3 +91,26 @@ public class BetreiberSeitenTests : SeitenTest
         Assert.Null(await Konten.LadenAsync());
     }
 }
+
+public class AnmeldenTests : SeitenTest
+{
+    [Fact]
+    public async Task Anmelden_merkt_das_Konto_und_geht_zur_Uebersicht_falsches_Passwort_sagt_es()
+    {
+        var seite = Render<Anmelden>();
+        seite.Find("input[type=email]").Input(" ann@x.test ");
+        seite.Find("input[type=password]").Input("falsch");
+        Hub.Antwort = r => Hub.Fehler(HttpStatusCode.Unauthorized, "unauthorized", "egal");
+        seite.FindAll("button").Single(b => b.TextContent == "Anmelden").Click();
+        seite.WaitForAssertion(() => Assert.Contains("E-Mail oder Passwort stimmt nicht.", seite.Find(".mud-alert").TextContent));
+        Assert.Null(await Konten.LadenAsync());
+
+        seite.Find("input[type=password]").Input("geheim");
+        Hub.Antwort = r => Hub.Json(new HubSitzung("neu", new HubKonto("Ann", "ann@x.test", false)));
+        seite.FindAll("button").Single(b => b.TextContent == "Anmelden").Click();
+
+        seite.WaitForAssertion(() => Assert.Equal("http://localhost/", Services.GetRequiredService<NavigationManager>().Uri));
+        Assert.Equal("{\"email\":\"ann@x.test\",\"passwort\":\"geheim\"}", Hub.Anfragen[^1].Inhalt);
+        Assert.Equal(new Angemeldet(Kontospeicher.StandardServer, "Ann", "ann@x.test", false) { Token = "neu" }, await Konten.LadenAsync());
+    }
+}
