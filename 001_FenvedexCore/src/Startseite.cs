@@ -24,7 +24,7 @@ public static class Startseite
     /// <summary>Instanzen nach Produkt gruppiert (Desk141 zu Contract141), Produkte in Marken-Reihenfolge.</summary>
     public static IReadOnlyList<Gruppe> Gruppieren(IEnumerable<HubInstanz> liste, string? produkt = null)
         => liste
-            .Where(i => produkt is null || i.Produkt == produkt)
+            .Where(i => produkt is null || Marken.Fuer(i.Produkt).Code == produkt)
             .GroupBy(i => i.Produkt == "desk141" ? "contract141" : i.Produkt)
             .OrderBy(g => Marken.Rang(g.Key))
             .ThenBy(g => g.Key, StringComparer.Ordinal)

@@ -78,6 +78,7 @@ public class StartseiteTests
         Assert.Equal(new[] { "Anders", "Cup" }, g[1].Instanzen.Select(i => i.Name));
         Assert.Equal(new[] { "Alt", "Vertrag B" }, g[2].Instanzen.Select(i => i.Name));
         Assert.Equal("Event141", Assert.Single(Startseite.Gruppieren(liste, "event141")).Marke.Name);
+        Assert.Equal(2, Assert.Single(Startseite.Gruppieren(liste, "contract141")).Instanzen.Count);
         Assert.Equal(4, Startseite.Produkte(liste).Count);
     }
 

@@ -2,6 +2,8 @@ using System.Net;
 using Bunit;
 using Fenvedex.App.Components.Pages;
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Sections;
+using MudBlazor;
 
 namespace Fenvedex.Tests;
 
@@ -112,5 +114,57 @@ public class AnmeldenTests : SeitenTest
         seite.WaitForAssertion(() => Assert.Equal("http://localhost/", Services.GetRequiredService<NavigationManager>().Uri));
         Assert.Equal("{\"email\":\"ann@x.test\",\"passwort\":\"geheim\"}", Hub.Anfragen[^1].Inhalt);
         Assert.Equal(new Angemeldet(Kontospeicher.StandardServer, "Ann", "ann@x.test", false) { Token = "neu" }, await Konten.LadenAsync());
+    }
+}
+
+public class UebersichtTests : SeitenTest
+{
+    static HubInstanz I(string name, string produkt)
+        => new(Guid.NewGuid(), name, name, produkt, Marken.Fuer(produkt).Name, "owner", "Ann", false, 0, null!);
+
+    [Fact]
+    public async Task Gruppiert_nach_Marke_filtert_live_und_sucht_fuer_Betreiber_weitere()
+    {
+        await AnmeldenAsync();
+        var eigene = new[] { I("Sommerfest", "event141"), I("Altvertrag", "desk141"), I("Halle", "gym141"), I("Cup", "event141") };
+        Hub.Antwort = r => Hub.Json(new HubUebersicht(new HubKonto("Olga Ort", "olga@hub.test", true), eigene,
+            r.RequestUri!.Query.Contains("suche=fest") ? new[] { I("Stadtfest", "ticket141") } : [], r.RequestUri.Query.Contains("suche=fest") ? 40 : 0));
+
+        var seite = Render<Uebersicht>();
+        string[] Titel() => seite.FindAll("section h2").Select(h => h.TextContent.Trim()).ToArray();
+        string[] Namen() => seite.FindAll(".h141-zeile__text > b").Select(b => b.TextContent).ToArray();
+
+        seite.WaitForAssertion(() => Assert.Equal(new[] { "Gym141", "Event141", "Contract141" }, Titel()));
+        Assert.Equal(new[] { "Halle", "Cup", "Sommerfest", "Altvertrag" }, Namen());
+
+        seite.Find(".h141-suche input").Input("fest");
+        seite.WaitForAssertion(() => Assert.Equal(new[] { "Sommerfest", "Stadtfest" }, Namen()));
+        Assert.Contains("1 von 40 Treffern", seite.Markup);
+        Assert.Equal("/_hub/v1/uebersicht?suche=fest", Hub.Anfragen[^1].Weg);
+
+        seite.Find(".h141-suche input").Input("");
+        seite.WaitForAssertion(() => Assert.Equal(4, Namen().Length));
+        seite.FindAll(".mud-chip").Single(c => c.TextContent == "Contract141").Click();
+        Assert.Equal(new[] { "Altvertrag" }, Namen());
+    }
+
+    [Fact]
+    public async Task Abmelden_nach_der_Bestaetigung_behaelt_die_Email()
+    {
+        await AnmeldenAsync(betreiber: false);
+        Hub.Antwort = r => Hub.Json(new HubUebersicht(new HubKonto("Olga Ort", "olga@hub.test", false), [], [], 0));
+        // Leiste und Dialoge liegen im Layout, hier neben der Seite.
+        var leiste = Render<SectionOutlet>(p => p.Add(s => s.SectionName, "leiste"));
+        var dialoge = Render<MudDialogProvider>();
+        var seite = Render<Uebersicht>();
+        seite.WaitForAssertion(() => Assert.Contains("noch keine Instanz", seite.Markup));
+
+        leiste.Find("button[aria-label=Abmelden]").Click();
+        dialoge.WaitForAssertion(() => dialoge.FindAll(".mud-dialog button").Single(b => b.TextContent == "Abmelden").Click());
+
+        seite.WaitForAssertion(() => Assert.EndsWith("/anmelden", Services.GetRequiredService<NavigationManager>().Uri));
+        Assert.Equal((HttpMethod.Post, "/_hub/v1/abmelden", "t1"), (Hub.Anfragen[^1].Methode, Hub.Anfragen[^1].Weg, Hub.Anfragen[^1].Token));
+        Assert.Null(await Konten.LadenAsync());
+        Assert.Equal((Server, "olga@hub.test"), Konten.Vorschlag());
     }
 }
