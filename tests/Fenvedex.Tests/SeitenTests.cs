@@ -45,7 +45,7 @@ public class BetreiberSeitenTests : SeitenTest
 
         seite.WaitForAssertion(() => Assert.Equal(new[] { "Anton Au", "Mia Moor", "Zora Zug" }, Namen()));
         seite.FindAll(".mud-chip").Single(c => c.TextContent.Contains("Neueste")).Click();
-        Assert.Equal(new[] { "Mia Moor", "Zora Zug", "Anton Au" }, Namen());
+        seite.WaitForAssertion(() => Assert.Equal(new[] { "Mia Moor", "Zora Zug", "Anton Au" }, Namen()));
 
         seite.Find(".h141-suche input").Input("graz");
         seite.WaitForAssertion(() => Assert.Equal(new[] { "Mia Moor", "Anton Au" }, Namen()));
@@ -99,6 +99,8 @@ public class AnmeldenTests : SeitenTest
     [Fact]
     public async Task Anmelden_merkt_das_Konto_und_geht_zur_Uebersicht_falsches_Passwort_sagt_es()
     {
+        var nav = Services.GetRequiredService<NavigationManager>();
+        nav.NavigateTo("/anmelden");
         var seite = Render<Anmelden>();
         seite.Find("input[type=email]").Input(" ann@x.test ");
         seite.Find("input[type=password]").Input("falsch");
@@ -111,7 +113,7 @@ public class AnmeldenTests : SeitenTest
         Hub.Antwort = r => Hub.Json(new HubSitzung("neu", new HubKonto("Ann", "ann@x.test", false)));
         seite.FindAll("button").Single(b => b.TextContent == "Anmelden").Click();
 
-        seite.WaitForAssertion(() => Assert.Equal("http://localhost/", Services.GetRequiredService<NavigationManager>().Uri));
+        seite.WaitForAssertion(() => Assert.Equal("http://localhost/", nav.Uri));
         Assert.Equal("{\"email\":\"ann@x.test\",\"passwort\":\"geheim\"}", Hub.Anfragen[^1].Inhalt);
         Assert.Equal(new Angemeldet(Kontospeicher.StandardServer, "Ann", "ann@x.test", false) { Token = "neu" }, await Konten.LadenAsync());
     }
@@ -145,7 +147,7 @@ public class UebersichtTests : SeitenTest
         seite.Find(".h141-suche input").Input("");
         seite.WaitForAssertion(() => Assert.Equal(4, Namen().Length));
         seite.FindAll(".mud-chip").Single(c => c.TextContent == "Contract141").Click();
-        Assert.Equal(new[] { "Altvertrag" }, Namen());
+        seite.WaitForAssertion(() => Assert.Equal(new[] { "Altvertrag" }, Namen()));
     }
 
     [Fact]
