@@ -81,12 +81,17 @@ public class BetreiberSeitenTests : SeitenTest
     }
 
     [Fact]
-    public async Task Abgelaufene_Anmeldung_vergisst_das_Konto_andere_Fehler_stehen_auf_der_Seite()
+    public async Task Fehler_des_Hubs_Text_fehlende_Rechte_oder_abgelaufene_Anmeldung()
     {
         await AnmeldenAsync();
         Hub.Antwort = (r => Hub.Fehler(HttpStatusCode.TooManyRequests, "throttled"));
         var seite = Render<Kunden>();
         seite.WaitForAssertion(() => Assert.Contains("Zu viele Anfragen", seite.Markup));
+
+        Hub.Antwort = r => Hub.Fehler(HttpStatusCode.Forbidden, "forbidden");
+        var nichtGefunden = false;
+        Services.GetRequiredService<NavigationManager>().OnNotFound += (_, _) => nichtGefunden = true;
+        Render<Kunden>().WaitForAssertion(() => Assert.True(nichtGefunden));
 
         Hub.Antwort = (r => Hub.Fehler(HttpStatusCode.Unauthorized, "unauthorized"));
         Render<Kunden>().WaitForAssertion(() => Assert.EndsWith("/anmelden", Services.GetRequiredService<NavigationManager>().Uri));
