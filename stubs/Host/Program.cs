@@ -11,6 +11,7 @@ using Microsoft.Maui.ApplicationModel;
 using MudBlazor.Services;
 
 var builder = WebApplication.CreateBuilder(args);
+// Die Dateien von MudBlazor und Blazor (_content, _framework) auch außerhalb von Development.
 builder.WebHost.UseStaticWebAssets();
 var daten = builder.Configuration["Daten"]
     ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Fenvedex");
