@@ -25,7 +25,9 @@ static string Code(string produkt) => Marken.Fuer(produkt.Split('-')[0]).Code;
 static bool Aktiv(Lizenz l, DateTime jetzt) => l.Status == "active" && (l.Bis is null || l.Bis >= jetzt);
 static bool Bezahlt(Lizenz l, DateTime jetzt) => Aktiv(l, jetzt) && !l.Test && l.Monatlich > 0;
 
-bool IstKunde(string id) => daten.Konten.Any(k => k.Id == id && !k.Betreiber && !k.Test);
+// Kunden sind Konten, die weder Betreiber noch Testkonten sind.
+var kundenIds = daten.Konten.Where(k => !k.Betreiber && !k.Test).Select(k => k.Id).ToHashSet();
+bool IstKunde(string id) => kundenIds.Contains(id);
 Konto? KontoVon(string id) => daten.Konten.FirstOrDefault(k => k.Id == id);
 HubInstanz Sicht(Instanz i, string rolle)
     => new(i.Id, i.Name, i.Kurzname, i.Produkt, i.ProduktName, rolle, KontoVon(i.Inhaber)?.Name!, i.Gesperrt, i.Anzahl, i.Naechster!);
@@ -163,13 +165,15 @@ betrieb.MapGet("/finanzen", (HttpContext c) =>
             kunden.Count(k => k.Seit >= m && k.Seit < m.AddMonths(1)))).ToList(),
         zahlungen.Select(z => Code(z.Produkt)).Concat(lizenzen.Select(l => Code(l.Produkt))).Concat(instanzen.Select(i => Code(i.Produkt)))
             .Distinct().OrderBy(Marken.Rang).ThenBy(p => p, StringComparer.Ordinal)
-            .Select(p => new HubProduktZahlen(p,
-                Umsatz(zahlungen.Where(z => Code(z.Produkt) == p), monat, DateTime.MaxValue),
-                Umsatz(zahlungen.Where(z => Code(z.Produkt) == p), jahr, DateTime.MaxValue),
-                zahlungen.Where(z => Code(z.Produkt) == p).Sum(z => z.Betrag),
-                abos.Where(l => Code(l.Produkt) == p).Sum(l => l.Monatlich), abos.Count(l => Code(l.Produkt) == p),
-                lizenzen.Count(l => Code(l.Produkt) == p && Aktiv(l, jetzt) && l.Test),
-                instanzen.Count(i => Code(i.Produkt) == p))).ToList(),
+            .Select(p =>
+            {
+                var zp = zahlungen.Where(z => Code(z.Produkt) == p).ToList();
+                var ap = abos.Where(l => Code(l.Produkt) == p).ToList();
+                return new HubProduktZahlen(p, Umsatz(zp, monat, DateTime.MaxValue), Umsatz(zp, jahr, DateTime.MaxValue),
+                    zp.Sum(z => z.Betrag), ap.Sum(l => l.Monatlich), ap.Count,
+                    lizenzen.Count(l => Code(l.Produkt) == p && Aktiv(l, jetzt) && l.Test),
+                    instanzen.Count(i => Code(i.Produkt) == p));
+            }).ToList(),
         anstehend,
         zahlungen.OrderByDescending(z => z.Bezahlt).Take(10).Select(Zahlung).ToList()));
 });
