@@ -1,37 +1,74 @@
-// Stand-ins für das Gerät, die MAUI Essentials außerhalb seiner Plattformen nicht hat.
+// Stand-ins für das Gerät, die MAUI Essentials außerhalb seiner Plattformen nicht hat: Dateisystem,
+// geschützter Speicher, Einstellungen und Browser-Start. Program.cs setzt sie vor MauiProgram ein.
 using System.Text.Json;
-using Fenvedex.Core;
 using Microsoft.Maui.ApplicationModel;
+using Microsoft.Maui.Storage;
 
 namespace Fenvedex.Stubs.Host;
 
-/// <summary>Stand-in für den geschützten Speicher des Geräts (SecureStorage, den GeraeteTresor nutzt): eine Datei.</summary>
-sealed class DateiTresor(string pfad) : ITresor
+/// <summary>Stand-in für das Dateisystem des Geräts: Daten und Cache liegen im Datenordner des Hosts.</summary>
+sealed class Dateisystem(string daten) : IFileSystem
 {
-    Dictionary<string, string> Lesen()
-        => File.Exists(pfad) ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(pfad))! : new();
+    public string AppDataDirectory => daten;
+    public string CacheDirectory => daten;
+    public Task<Stream> OpenAppPackageFileAsync(string filename) => throw new NotSupportedException();
+    public Task<bool> AppPackageFileExistsAsync(string filename) => throw new NotSupportedException();
+}
 
-    void Schreiben(Dictionary<string, string> werte)
+/// <summary>Werte nach Schlüssel in einer JSON-Datei, damit sie einen Neustart überdauern.</summary>
+abstract class JsonDatei(string pfad)
+{
+    protected Dictionary<string, JsonElement> Lesen()
+        => File.Exists(pfad) ? JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(pfad))! : new();
+
+    protected void Setzen<T>(string schluessel, T wert)
+    {
+        var werte = Lesen();
+        werte[schluessel] = JsonSerializer.SerializeToElement(wert);
+        Schreiben(werte);
+    }
+
+    protected bool Loeschen(string schluessel)
+    {
+        var werte = Lesen();
+        if (!werte.Remove(schluessel)) return false;
+        Schreiben(werte);
+        return true;
+    }
+
+    void Schreiben(Dictionary<string, JsonElement> werte)
     {
         Directory.CreateDirectory(Path.GetDirectoryName(pfad)!);
         File.WriteAllText(pfad, JsonSerializer.Serialize(werte));
     }
+}
 
-    public Task<string?> LesenAsync(string schluessel) => Task.FromResult(Lesen().GetValueOrDefault(schluessel));
+/// <summary>Stand-in für den geschützten Speicher des Geräts (SecureStorage): eine Datei, unverschlüsselt.</summary>
+sealed class GeschuetzterSpeicher(string pfad) : JsonDatei(pfad), ISecureStorage
+{
+    public Task<string?> GetAsync(string key)
+        => Task.FromResult(Lesen().TryGetValue(key, out var wert) ? wert.GetString() : null);
 
-    public Task SchreibenAsync(string schluessel, string wert)
+    public Task SetAsync(string key, string value)
     {
-        var werte = Lesen();
-        werte[schluessel] = wert;
-        Schreiben(werte);
+        Setzen(key, value);
         return Task.CompletedTask;
     }
 
-    public void Entfernen(string schluessel)
-    {
-        var werte = Lesen();
-        if (werte.Remove(schluessel)) Schreiben(werte);
-    }
+    public bool Remove(string key) => Loeschen(key);
+    public void RemoveAll() => throw new NotSupportedException();
+}
+
+/// <summary>Stand-in für die Einstellungen der Anwendung (Preferences): eine Datei, ohne getrennte Bereiche (sharedName).</summary>
+sealed class Einstellungen(string pfad) : JsonDatei(pfad), IPreferences
+{
+    public T Get<T>(string key, T defaultValue, string? sharedName = null)
+        => Lesen().TryGetValue(key, out var wert) ? wert.Deserialize<T>()! : defaultValue;
+
+    public void Set<T>(string key, T value, string? sharedName = null) => Setzen(key, value);
+    public void Remove(string key, string? sharedName = null) => Loeschen(key);
+    public bool ContainsKey(string key, string? sharedName = null) => throw new NotSupportedException();
+    public void Clear(string? sharedName = null) => throw new NotSupportedException();
 }
 
 /// <summary>Stand-in für den Browser-Start des Geräts (Launcher): schreibt die Adresse auf die Konsole.</summary>
