@@ -110,8 +110,9 @@ public sealed class HubClient
         return u.GetLeftPart(UriPartial.Authority);
     }
 
+    // s is a host or an address without scheme; only the whole host name counts, not its start.
     private static bool IstLokal(string s)
-        => s.StartsWith("localhost", StringComparison.OrdinalIgnoreCase) || s.StartsWith("127.0.0.1", StringComparison.Ordinal);
+        => s.Split(':', '/', '?', '#')[0] is var h && (h.Equals("localhost", StringComparison.OrdinalIgnoreCase) || h == "127.0.0.1");
 }
 
 // Aktive Anmeldung: Server, Konto und Schlüssel, wie der Ort sie getrennt hält.

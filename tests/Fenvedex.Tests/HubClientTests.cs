@@ -76,6 +76,8 @@ public class HubClientTests
     [InlineData("localhost:5141", "http://localhost:5141")]
     [InlineData("http://127.0.0.1:5141/", "http://127.0.0.1:5141")]
     [InlineData("http://example.org", null)]
+    [InlineData("localhost.example.org:5141", "https://localhost.example.org:5141")]
+    [InlineData("http://127.0.0.1.example.org", null)]
     [InlineData("https://nutzer:pw@hub.example", null)]
     [InlineData("   ", null)]
     [InlineData("ftp://hub.example", null)]
