@@ -25,9 +25,9 @@ public partial class Kunden : BetreiberSeite, IDisposable
     {
         if (Konto is null) return;
         // Cancels any load still running before starting another; Dispose cancels the same source
-        // when the page closes.
+        // when the page closes. Only the newest load clears Laedt.
         _lauf?.Cancel();
-        _lauf = new CancellationTokenSource();
+        var lauf = _lauf = new CancellationTokenSource();
         Laedt = true;
         try
         {
@@ -35,7 +35,7 @@ public partial class Kunden : BetreiberSeite, IDisposable
             if (await PruefenAsync(r)) return;
             _liste = r.Wert;
         }
-        finally { Laedt = false; }
+        finally { if (_lauf == lauf) Laedt = false; }
     }
 
     Task SucheAsync(string s)
