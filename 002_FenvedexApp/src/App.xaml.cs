@@ -1,17 +1,20 @@
+using Microsoft.Maui;
+using Microsoft.Maui.Controls;
+
 namespace Fenvedex.App
 {
-    public partial class App : global::Microsoft.Maui.Controls.Application
+    public partial class App : Application
     {
         public App()
         {
-            this.InitializeComponent();
+            InitializeComponent();
         }
 
         /// <summary>
         /// Each window gets its own new MainPage and cannot shrink below 420 by 560.
         /// </summary>
-        protected override global::Microsoft.Maui.Controls.Window CreateWindow(global::Microsoft.Maui.IActivationState activationState) =>
-            new global::Microsoft.Maui.Controls.Window(new global::Fenvedex.App.MainPage())
+        protected override Window CreateWindow(IActivationState activationState) =>
+            new Window(new MainPage())
             {
                 Title = "Fenvedex",
                 MinimumWidth = 420,

@@ -1,6 +1,8 @@
+using Microsoft.Maui.Controls;
+
 namespace Fenvedex.App;
 
-public partial class MainPage : global::Microsoft.Maui.Controls.ContentPage
+public partial class MainPage : ContentPage
 {
     public MainPage()
     {

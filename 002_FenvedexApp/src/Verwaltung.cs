@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Fenvedex.Core;
 using Microsoft.Maui.ApplicationModel;
+using Microsoft.Maui.Controls;
 
 namespace Fenvedex.App;
 
@@ -21,7 +22,7 @@ public sealed class Verwaltung
         // While a page is open, further calls do nothing.
         if (_offen is null)
         {
-            var oberste = global::Microsoft.Maui.Controls.Application.Current?.Windows
+            var oberste = Application.Current?.Windows
                 .FirstOrDefault()?.Page;
             if (oberste is null)
             {
