@@ -16,35 +16,35 @@ public class FrageDialog : ComponentBase
     /// </summary>
     [CascadingParameter] private IMudDialogInstance MudDialog { get; set; } = null!;
 
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        __builder.OpenComponent<MudBlazor.MudDialog>(0);
-        __builder.AddAttribute(1, "DialogContent", (RenderFragment)((__builder2) =>
+        builder.OpenComponent<MudBlazor.MudDialog>(0);
+        builder.AddAttribute(1, "DialogContent", (RenderFragment)(inhalt =>
         {
-            __builder2.OpenComponent<MudText>(2);
+            inhalt.OpenComponent<MudText>(2);
             // pre-line keeps the line breaks in Text, so callers can pass multi-line questions.
-            __builder2.AddComponentParameter(3, "Style", (object)"white-space: pre-line");
-            __builder2.AddAttribute(4, "ChildContent", (RenderFragment)((__builder3) => { __builder3.AddContent(5, Text); }));
-            __builder2.CloseComponent();
+            inhalt.AddComponentParameter(3, "Style", "white-space: pre-line");
+            inhalt.AddAttribute(4, "ChildContent", (RenderFragment)(t => { t.AddContent(5, Text); }));
+            inhalt.CloseComponent();
         }));
-        __builder.AddAttribute(6, "DialogActions", (RenderFragment)((__builder2) =>
+        builder.AddAttribute(6, "DialogActions", (RenderFragment)(knoepfe =>
         {
-            __builder2.OpenComponent<MudButton>(7);
+            knoepfe.OpenComponent<MudButton>(7);
             // Cancel produces a canceled result, which JaAsync reports as false.
-            __builder2.AddComponentParameter(8, "OnClick", (object)EventCallback.Factory.Create<MouseEventArgs>(this, () => MudDialog.Cancel()));
-            __builder2.AddAttribute(9, "ChildContent", (RenderFragment)((__builder3) => { __builder3.AddContent(10, Nein); }));
-            __builder2.CloseComponent();
-            __builder2.AddMarkupContent(11, "\n        ");
-            __builder2.OpenComponent<MudButton>(12);
-            __builder2.AddComponentParameter(13, "Color", (object)Farbe);
-            __builder2.AddComponentParameter(14, "Variant", (object)Variant.Filled);
+            knoepfe.AddComponentParameter(8, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => MudDialog.Cancel()));
+            knoepfe.AddAttribute(9, "ChildContent", (RenderFragment)(t => { t.AddContent(10, Nein); }));
+            knoepfe.CloseComponent();
+            knoepfe.AddMarkupContent(11, "\n        ");
+            knoepfe.OpenComponent<MudButton>(12);
+            knoepfe.AddComponentParameter(13, "Color", Farbe);
+            knoepfe.AddComponentParameter(14, "Variant", Variant.Filled);
             // This is the only path that closes with a non-canceled result, so it is the only way
             // JaAsync returns true.
-            __builder2.AddComponentParameter(15, "OnClick", (object)EventCallback.Factory.Create<MouseEventArgs>(this, () => MudDialog.Close(DialogResult.Ok(true))));
-            __builder2.AddAttribute(16, "ChildContent", (RenderFragment)((__builder3) => { __builder3.AddContent(17, Ja); }));
-            __builder2.CloseComponent();
+            knoepfe.AddComponentParameter(15, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => MudDialog.Close(DialogResult.Ok(true))));
+            knoepfe.AddAttribute(16, "ChildContent", (RenderFragment)(t => { t.AddContent(17, Ja); }));
+            knoepfe.CloseComponent();
         }));
-        __builder.CloseComponent();
+        builder.CloseComponent();
     }
 
     [Parameter] public string Text { get; set; } = "";

@@ -4,8 +4,8 @@ using Fenvedex.Core;
 namespace Fenvedex.App.Components.Pages;
 
 /// <summary>
-/// 2.2.8 – gedeckter Fallback für nicht vorhandene Adressen oder fehlende Rechte (der
-/// Inhalt verrät nichts: kein Datensatz sichtbar, kein Titel der abgelehnten Seite – 9.4).
+/// Gedeckter Fallback für nicht vorhandene Adressen oder fehlende Rechte (der
+/// Inhalt verrät nichts: kein Datensatz sichtbar, kein Titel der abgelehnten Seite).
 /// </summary>
 [Route("/not-found")]
 public class NotFound : ComponentBase
@@ -14,32 +14,32 @@ public class NotFound : ComponentBase
     /// The sequence numbers are fixed per call site, so Blazor can diff renders by them. Keep them
     /// unique and unchanged when editing.
     /// </summary>
-    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder builder)
     {
-        __builder.OpenComponent<MudBlazor.MudContainer>(0);
-        __builder.AddComponentParameter(1, "MaxWidth", (object)MudBlazor.MaxWidth.Large);
-        __builder.AddComponentParameter(2, "Class", (object)"py-4 px-3");
-        __builder.AddAttribute(3, "ChildContent", (RenderFragment)((__builder2) =>
+        builder.OpenComponent<MudBlazor.MudContainer>(0);
+        builder.AddComponentParameter(1, "MaxWidth", MudBlazor.MaxWidth.Large);
+        builder.AddComponentParameter(2, "Class", "py-4 px-3");
+        builder.AddAttribute(3, "ChildContent", (RenderFragment)(seite =>
         {
-            __builder2.OpenComponent<MudBlazor.MudText>(4);
-            __builder2.AddComponentParameter(5, "Typo", (object)MudBlazor.Typo.h5);
+            seite.OpenComponent<MudBlazor.MudText>(4);
+            seite.AddComponentParameter(5, "Typo", MudBlazor.Typo.h5);
             // This styles the heading at h5 size, but it is still the page's h1 for structure and
             // screen readers.
-            __builder2.AddComponentParameter(6, "HtmlTag", (object)"h1");
-            __builder2.AddComponentParameter(7, "Class", (object)"mb-2");
+            seite.AddComponentParameter(6, "HtmlTag", "h1");
+            seite.AddComponentParameter(7, "Class", "mb-2");
             // The message stays generic and shows no title or record of the page that was not
             // found or was refused.
-            __builder2.AddAttribute(8, "ChildContent", (RenderFragment)((__builder3) => { __builder3.AddContent(9, Text.L("Nicht gefunden", "Not found")); }));
-            __builder2.CloseComponent();
-            __builder2.AddMarkupContent(10, "\n    ");
-            __builder2.OpenComponent<MudBlazor.MudButton>(11);
+            seite.AddAttribute(8, "ChildContent", (RenderFragment)(t => { t.AddContent(9, Text.L("Nicht gefunden", "Not found")); }));
+            seite.CloseComponent();
+            seite.AddMarkupContent(10, "\n    ");
+            seite.OpenComponent<MudBlazor.MudButton>(11);
             // Links to the root route, which is the overview.
-            __builder2.AddComponentParameter(12, "Href", (object)"/");
-            __builder2.AddComponentParameter(13, "Variant", (object)MudBlazor.Variant.Filled);
-            __builder2.AddComponentParameter(14, "Color", (object)MudBlazor.Color.Primary);
-            __builder2.AddAttribute(15, "ChildContent", (RenderFragment)((__builder3) => { __builder3.AddContent(16, Text.L("Zur Übersicht", "To the overview")); }));
-            __builder2.CloseComponent();
+            seite.AddComponentParameter(12, "Href", "/");
+            seite.AddComponentParameter(13, "Variant", MudBlazor.Variant.Filled);
+            seite.AddComponentParameter(14, "Color", MudBlazor.Color.Primary);
+            seite.AddAttribute(15, "ChildContent", (RenderFragment)(t => { t.AddContent(16, Text.L("Zur Übersicht", "To the overview")); }));
+            seite.CloseComponent();
         }));
-        __builder.CloseComponent();
+        builder.CloseComponent();
     }
 }
