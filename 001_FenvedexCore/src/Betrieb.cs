@@ -44,7 +44,7 @@ public static class Betrieb {
     /// returns early to avoid dividing by zero.
     /// </summary>
     public static string Umwandlung(int gestartet, int umgewandelt)
-        => gestartet is 0 ? "–" : $"{Zahl(umgewandelt)} / {Zahl(gestartet)} ({System.Math.Round((decimal)umgewandelt * 100 / gestartet)} %)";
+        => gestartet is 0 ? "–" : $"{Zahl(umgewandelt)} / {Zahl(gestartet)} ({Math.Round((decimal)umgewandelt * 100 / gestartet)} %)";
 
     /// <summary>
     /// Expiry is checked before the trial flag, so an expired trial reads as expired. Unknown

@@ -11,7 +11,7 @@ namespace Fenvedex.App.Components.Pages;
 [Route("/anmelden")]
 public class Anmelden : ComponentBase
 {
-    private string _server = Fenvedex.Core.Kontospeicher.StandardServer;
+    private string _server = Kontospeicher.StandardServer;
     private string _email = "";
     private string _passwort = "";
     private bool _busy;
@@ -19,8 +19,8 @@ public class Anmelden : ComponentBase
     private string _fehler = "";
 
     [Inject] private NavigationManager Nav { get; set; } = default!;
-    [Inject] private Fenvedex.Core.HubClient Client { get; set; } = default!;
-    [Inject] private Fenvedex.Core.Kontospeicher Konten { get; set; } = default!;
+    [Inject] private HubClient Client { get; set; } = default!;
+    [Inject] private Kontospeicher Konten { get; set; } = default!;
 
     protected override async Task OnInitializedAsync()
     {
@@ -34,7 +34,7 @@ public class Anmelden : ComponentBase
         (_server, _email) = Konten.Vorschlag();
         // The server field opens by default only when the remembered address differs from the
         // default, so a non-default server is never hidden.
-        _erweitert = _server != Fenvedex.Core.Kontospeicher.StandardServer;
+        _erweitert = _server != Kontospeicher.StandardServer;
     }
 
     private async Task TasteAsync(KeyboardEventArgs e)
@@ -51,10 +51,10 @@ public class Anmelden : ComponentBase
         _fehler = "";
         // A null result means the typed address was rejected. The server field is opened so the
         // user can see and correct it.
-        var server = Fenvedex.Core.HubClient.Adresse(_server);
+        var server = HubClient.Adresse(_server);
         if (server is null)
         {
-            _fehler = Fenvedex.Core.Text.L("Die Server-Adresse stimmt nicht.", "The server address is not valid.");
+            _fehler = Text.L("Die Server-Adresse stimmt nicht.", "The server address is not valid.");
             _erweitert = true;
             return;
         }
@@ -70,13 +70,13 @@ public class Anmelden : ComponentBase
             // message, or to a generic text if there is none.
             _fehler = antwort.Fehler switch
             {
-                "unauthorized" => Fenvedex.Core.Text.L("E-Mail oder Passwort stimmt nicht.", "Email or password is wrong."),
-                "forbidden" => Fenvedex.Core.Text.L("Bitte zuerst die E-Mail-Adresse bestätigen (Link in der Willkommens-Mail).",
+                "unauthorized" => Text.L("E-Mail oder Passwort stimmt nicht.", "Email or password is wrong."),
+                "forbidden" => Text.L("Bitte zuerst die E-Mail-Adresse bestätigen (Link in der Willkommens-Mail).",
                     "Please confirm your email address first (link in the welcome email)."),
-                "throttled" => Fenvedex.Core.Text.L("Zu viele Versuche. Bitte in einigen Minuten noch einmal.", "Too many attempts. Please try again in a few minutes."),
-                "offline" => Fenvedex.Core.Text.L("Keine Verbindung zum Server.", "No connection to the server."),
-                "not_found" => Fenvedex.Core.Text.L("Dieser Server kennt Fenvedex nicht.", "This server does not know Fenvedex."),
-                _ => antwort.Meldung ?? Fenvedex.Core.Text.L("Anmelden hat nicht geklappt.", "Sign-in failed."),
+                "throttled" => Text.L("Zu viele Versuche. Bitte in einigen Minuten noch einmal.", "Too many attempts. Please try again in a few minutes."),
+                "offline" => Text.L("Keine Verbindung zum Server.", "No connection to the server."),
+                "not_found" => Text.L("Dieser Server kennt Fenvedex nicht.", "This server does not know Fenvedex."),
+                _ => antwort.Meldung ?? Text.L("Anmelden hat nicht geklappt.", "Sign-in failed."),
             };
             return;
         }
@@ -108,13 +108,13 @@ public class Anmelden : ComponentBase
             seite.AddComponentParameter(8, "Typo", Typo.h5);
             seite.AddComponentParameter(9, "HtmlTag", "h1");
             seite.AddAttribute(10, "ChildContent", (RenderFragment)(t =>
-                t.AddContent(11, Fenvedex.Core.Text.L("Alles an einem Platz", "Everything in one place"))));
+                t.AddContent(11, Text.L("Alles an einem Platz", "Everything in one place"))));
             seite.CloseComponent();
             seite.OpenComponent<MudText>(13);
             seite.AddComponentParameter(14, "Typo", Typo.body2);
             seite.AddComponentParameter(15, "Class", "mud-text-secondary");
             seite.AddAttribute(16, "ChildContent", (RenderFragment)(t =>
-                t.AddContent(17, Fenvedex.Core.Text.L(
+                t.AddContent(17, Text.L(
                     "Mit Ihrem MelteTor-Konto anmelden – Vereine, Events, Tests, Verträge und alle anderen 141-Programme erscheinen dann hier.",
                     "Sign in with your MelteTor account – your clubs, events, tests, contracts and all other 141 programs then appear here."))));
             seite.CloseComponent();
@@ -130,7 +130,7 @@ public class Anmelden : ComponentBase
                 papier.AddAttribute(25, "ChildContent", (RenderFragment)(form =>
                 {
                     form.OpenComponent<MudTextField<string>>(26);
-                    form.AddComponentParameter(27, "Label", Fenvedex.Core.Text.L("E-Mail", "Email"));
+                    form.AddComponentParameter(27, "Label", Text.L("E-Mail", "Email"));
                     form.AddComponentParameter(28, "Variant", Variant.Outlined);
                     form.AddComponentParameter(29, "InputType", InputType.Email);
                     // Updated per keystroke for the same reason: the sign-in button enables as
@@ -146,7 +146,7 @@ public class Anmelden : ComponentBase
                     form.CloseComponent();
 
                     form.OpenComponent<MudTextField<string>>(36);
-                    form.AddComponentParameter(37, "Label", Fenvedex.Core.Text.L("Passwort", "Password"));
+                    form.AddComponentParameter(37, "Label", Text.L("Passwort", "Password"));
                     form.AddComponentParameter(38, "Variant", Variant.Outlined);
                     form.AddComponentParameter(39, "InputType", InputType.Password);
                     // Immediate pushes every keystroke into _passwort, so the Enter handler and
@@ -167,13 +167,13 @@ public class Anmelden : ComponentBase
                     if (_erweitert)
                     {
                         form.OpenComponent<MudTextField<string>>(46);
-                        form.AddComponentParameter(47, "Label", Fenvedex.Core.Text.L("Server", "Server"));
+                        form.AddComponentParameter(47, "Label", Text.L("Server", "Server"));
                         form.AddComponentParameter(48, "Variant", Variant.Outlined);
                         form.AddComponentParameter(49, "InputType", InputType.Url);
                         form.AddComponentParameter(50, "Immediate", true);
                         form.AddComponentParameter(51, "Disabled", _busy);
                         form.AddComponentParameter(52, "HelperText",
-                            Fenvedex.Core.Text.L("Nur ändern, wenn MelteTor es Ihnen sagt.", "Only change this if MelteTor tells you to."));
+                            Text.L("Nur ändern, wenn MelteTor es Ihnen sagt.", "Only change this if MelteTor tells you to."));
                         form.AddComponentParameter(53, "Value", _server);
                         form.AddComponentParameter(54, "ValueChanged",
                             EventCallback.Factory.Create<string>(this, v => { _server = v; }));
@@ -203,7 +203,7 @@ public class Anmelden : ComponentBase
                     // needed.
                     form.AddComponentParameter(67, "Disabled", _busy || _email.Trim().Length == 0 || _passwort.Length == 0);
                     form.AddAttribute(68, "ChildContent", (RenderFragment)(t =>
-                        t.AddContent(69, Fenvedex.Core.Text.L("Anmelden", "Sign in"))));
+                        t.AddContent(69, Text.L("Anmelden", "Sign in"))));
                     form.CloseComponent();
                     form.OpenComponent<MudSpacer>(71);
                     form.CloseComponent();
@@ -214,8 +214,8 @@ public class Anmelden : ComponentBase
                         EventCallback.Factory.Create<MouseEventArgs>(this, () => { _erweitert = !_erweitert; }));
                     form.AddAttribute(77, "ChildContent", (RenderFragment)(t =>
                         t.AddContent(78, _erweitert
-                            ? Fenvedex.Core.Text.L("Weniger", "Less")
-                            : Fenvedex.Core.Text.L("Server", "Server"))));
+                            ? Text.L("Weniger", "Less")
+                            : Text.L("Server", "Server"))));
                     form.CloseComponent();
                     form.CloseElement();
 
@@ -235,7 +235,7 @@ public class Anmelden : ComponentBase
             seite.AddComponentParameter(84, "Typo", Typo.caption);
             seite.AddComponentParameter(85, "Class", "mud-text-secondary d-block mt-4 text-center");
             seite.AddAttribute(86, "ChildContent", (RenderFragment)(t =>
-                t.AddContent(87, Fenvedex.Core.Text.L(
+                t.AddContent(87, Text.L(
                     "Noch kein Konto? Auf site-one.example, site-two.example oder einer anderen 141-Seite „Kostenlos starten“ – das Konto gilt für alle.",
                     "No account yet? Use “Start for free” on site-one.example, site-two.example or any other 141 site – the account works for all of them."))));
             seite.CloseComponent();
