@@ -40,7 +40,7 @@ app.Urls.Add("http://127.0.0.1:" + (app.Configuration["Port"] ?? "5140"));
 // Die Web-Dateien der App liegen an der Wurzel, wie in der BlazorWebView.
 app.UseStaticFiles(new StaticFileOptions
 {
-    FileProvider = new PhysicalFileProvider(Path.GetFullPath(Path.Combine(builder.Environment.ContentRootPath, "..", "..", "002_FenvedexApp", "wwwroot"))),
+    FileProvider = new PhysicalFileProvider(Path.GetFullPath(Path.Combine(builder.Environment.ContentRootPath, "..", "..", "Fenvedex.App", "wwwroot"))),
 });
 app.UseAntiforgery();
 app.MapStaticAssets();
